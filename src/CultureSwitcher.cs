@@ -41,16 +41,18 @@ namespace CultureSwitcher
 
             MessageBox.Show(message);
 
-            // Marks the exception handled so the process is not torn down.
+            // Marks the exception handled, then shuts down: a direct launch has no window whose
+            // closing would end the app.
             e.Handled = true;
+            Application.Current.Shutdown();
         }
 
         private string GetArgValue(string argname, string[] args)
         {
-            // Lookbehind makes the value everything after "name:" up to whitespace,
-            // case-insensitive; e.g. "/AppPath:c:\app.exe" yields "c:\app.exe". A path containing
-            // spaces is cut at the first space.
-            string argRegexPattern = string.Format("(?i:(?<={0}:)\\S+)", argname);
+            // Lookbehind makes the value everything after "name:" to the end of the argument,
+            // case-insensitive; e.g. "/AppPath:c:\app.exe" yields "c:\app.exe", and a path
+            // containing spaces is kept whole.
+            string argRegexPattern = string.Format("(?i:(?<={0}:).+)", argname);
 
             foreach (string arg in args)
             {
