@@ -82,10 +82,15 @@ namespace CultureSwitcher
             var newDomain = AppDomain.CreateDomain(appDomainId);
 
             // Blocks until the launched program's Main returns; a crash in it surfaces here as an
-            // exception.
-            newDomain.ExecuteAssembly(appPath);
-
-            AppDomain.Unload(newDomain);
+            // exception, and the domain is unloaded either way.
+            try
+            {
+                newDomain.ExecuteAssembly(appPath);
+            }
+            finally
+            {
+                AppDomain.Unload(newDomain);
+            }
         }
     }
 
