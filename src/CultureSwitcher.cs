@@ -22,8 +22,8 @@ namespace CultureSwitcher
             // shown instead.
             if (appPath == null || uiCulture == null)
             {
-                var w = new MainWindow();
-                w.ShowDialog();
+                var mainWindow = new MainWindow();
+                mainWindow.ShowDialog();
             }
             else
             {
@@ -56,10 +56,10 @@ namespace CultureSwitcher
 
             foreach (string arg in args)
             {
-                var matches = Regex.Match(arg, argRegexPattern);
+                var match = Regex.Match(arg, argRegexPattern);
 
-                if (matches.Success)
-                    return matches.Value;
+                if (match.Success)
+                    return match.Value;
             }
 
             return null;
