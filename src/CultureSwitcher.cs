@@ -106,13 +106,13 @@ namespace CultureSwitcher
 
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            uiCulturesListBox.DataContext = CultureInfo.GetCultures(CultureTypes.AllCultures);
+            uiCulturesComboBox.DataContext = CultureInfo.GetCultures(CultureTypes.AllCultures);
             var sortDescription = new System.ComponentModel.SortDescription();
             sortDescription.PropertyName = "EnglishName";
             sortDescription.Direction = System.ComponentModel.ListSortDirection.Ascending;
             // Sorting the default view also sorts the ComboBox, since its ItemsSource binds to the
             // same DataContext array.
-            System.ComponentModel.ICollectionView view = System.Windows.Data.CollectionViewSource.GetDefaultView(uiCulturesListBox.DataContext);
+            System.ComponentModel.ICollectionView view = System.Windows.Data.CollectionViewSource.GetDefaultView(uiCulturesComboBox.DataContext);
             view.SortDescriptions.Clear();
             view.SortDescriptions.Add(sortDescription);
         }
@@ -139,7 +139,7 @@ namespace CultureSwitcher
         private void launchAppInSpecifiedUICultureButton_Click(object sender, RoutedEventArgs e)
         {
             var appPath = appPathTextBox.Text;
-            var uiCulture = uiCulturesListBox.SelectedItem as CultureInfo;
+            var uiCulture = uiCulturesComboBox.SelectedItem as CultureInfo;
 
             if (string.IsNullOrEmpty(appPath) || uiCulture == null)
             {
