@@ -130,9 +130,9 @@ namespace CultureSwitcher
 
             var userSelected = fileDialog.ShowDialog();
 
-            // HasValue is implied by GetValueOrDefault being true; a cancelled or dismissed dialog
+            // Only OK sets the path; a cancelled or dismissed dialog
             // leaves the text unchanged.
-            if (userSelected.GetValueOrDefault() && userSelected.HasValue)
+            if (userSelected == true)
                 appPathTextBox.Text = fileDialog.FileName;
         }
 
